@@ -1436,7 +1436,7 @@ namespace PELRIMEX
          AppUpdating = false,
          PauseUpdate = false,
          StopUpdate = false;
-      internal static bool
+      public static bool
          ShowAppChanges = false;
 
       // Call Files.Delete() rather than delete on a way out,

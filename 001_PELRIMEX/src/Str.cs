@@ -46,6 +46,7 @@ namespace PELRIMEX
         readonly public static string US = "_";
         readonly public static string DASH = "-";
         readonly public static string HASH = "#";
+        readonly public static string Asterisk = "*";
         /// <summary>
         /// Ordinal, culture-independent comparison that ignores case. It is the default used by the
         /// shorter compare helpers.
@@ -320,7 +321,7 @@ namespace PELRIMEX
         public static List<string> SplitTrim(string text, bool remEmpty, char[] trimChars,
                                              params string[] sep)
         {
-            return SplitTrim(text, out _, remEmpty, trimChars, sep);
+            return SplitTrim(text, out int _, remEmpty, trimChars, sep);
         }
 
         /// <summary>
@@ -333,7 +334,7 @@ namespace PELRIMEX
         public static List<string> SplitTrim(string text, char[] trimChars,
                                              params string[] sep)
         {
-            return SplitTrim(text, out _, true, trimChars, sep);
+            return SplitTrim(text, out int _, true, trimChars, sep);
         }
 
         /// <summary>
@@ -346,7 +347,7 @@ namespace PELRIMEX
         public static List<string> SplitTrim(string text, bool remEmpty,
                                              params string[] sep)
         {
-            return SplitTrim(text, out _, remEmpty, null, sep);
+            return SplitTrim(text, out int _, remEmpty, null, sep);
         }
 
         /// <summary>
@@ -357,7 +358,7 @@ namespace PELRIMEX
         /// <returns>Splitted List<string></returns>
         public static List<string> SplitTrim(string text, params string[] sep)
         {
-            return SplitTrim(text, out _, true, null, sep);
+            return SplitTrim(text, out int _, true, null, sep);
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using System.IO;
 using System.Resources;
 using Microsoft.Win32;
 using PELRIMEX;
+using Interface = PELRIMEX.Interface;
 using static PELRIMEX.IO.Try;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
@@ -165,7 +166,7 @@ namespace SnowFlakes
 
         internal static void CreateIpcFiles()
         {
-            CreateIpcFilesCon(default(PELRIMEX.IO.SkipExisting), new[] { "Start" });
+            CreateIpcFilesCon("Start");
         }
 
         internal App()
@@ -178,14 +179,15 @@ namespace SnowFlakes
         {
             Sett.Run
             (
-                icon64: SnowFlakes.Properties.Resources.icon64,
-                OnFirstRun: () =>
+                appIcon: SnowFlakes.Properties.Resources.icon64,
+                run: () =>
                 {
                     ReadSet();
                     Sett.Set(
+                        SnowFlakes.Properties.Resources.ResourceManager,
                         false,
                         CreateIpcFiles,
-                        OnNameValuePair: (object s, FileSystemEventArgs e) =>
+                        (object s, FileSystemEventArgs e) =>
                         {
                             if (IPC.Is(e, "Start"))
                                 ShowSet();
@@ -253,15 +255,18 @@ namespace SnowFlakes
                     SnowWindow.Closed += SnowWindow_Closed;
                     SnowWindow.Show();
                     SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
+                    // Sett.Run releases the single-instance lock and unhooks the events as soon
+                    // as this returns, so the dispatcher runs here until the program shuts down.
+                    Dispatcher.Run();
                 },
-                OnAnotherInstanceRuns: () =>
+                no: () =>
                 {
                     // A second launch only signals the running copy through IPC and then exits
                     // without opening a window.
                     IPC.SendAppRuns();
                     Environment.Exit(0);
                 },
-                OnExit: () =>
+                remEvents: () =>
                 {
                     SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
                 }
@@ -288,7 +293,7 @@ namespace SnowFlakes
             }
         }
 
-        internal void ShowAbout(bool showHelp = false) => Interface.UI.ShowAbout(SnowFlakes.Properties.Resources.ResourceManager, showHelp);
+        internal void ShowAbout(bool showHelp = false) => Interface.UI.ShowAbout(showHelp);
 
         internal void ShowSet()
         {

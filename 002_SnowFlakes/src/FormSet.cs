@@ -1,4 +1,5 @@
 using PELRIMEX; using Sett = PELRIMEX.Sett;
+using Interface = PELRIMEX.Interface;
 
 using System;
 using System.ComponentModel;
@@ -95,7 +96,7 @@ public class FormSet : Form
 	{
 		tableSet.Focus();
 		Interface.UI.SetMoveFormRecursive(this);
-		if (Sett.ShowChanges)
+		if (Sett.ShowAppChanges)
 			App.ShowAbout(false);
 		else Activate();
 	}

@@ -344,7 +344,7 @@ namespace SnowFlakes
                     // schedule from the fall.
                     k = flake.Rand.Next(20, 60);
 					kf = flake.Rand.Next(10, 30);
-                    if (App.Wind == WindType.None)
+                    if (App.Wind == WindType.Random)
                     {
                         if (flake.FarFlake)
                         {
@@ -404,7 +404,7 @@ namespace SnowFlakes
             var wind = (WindType)(w == (int)App.Wind ? 0 : w);
 			// When the settings form is open, the change goes through it so the form stays in
 			// step. Otherwise it is applied straight to App.
-			if (PELRIMEX.Interface.Forms.Get(typeof(FormSet), out Forms.Form f)) ((FormSet)f).SetWindCycle(wind);
+			if (PELRIMEX.Interface.Forms.IsOpen(typeof(FormSet), out Forms.Form f)) ((FormSet)f).SetWindCycle(wind);
 			else App.SetWindType(wind);
 		}
         

@@ -1,5 +1,4 @@
 using PELRIMEX.API;
-using PELRIMEX.Com;
 using PELRIMEX.Threads;
 using PELRIMEX.Translate;
 using System;
@@ -82,7 +81,7 @@ namespace PELRIMEX.Interface
 					bw.Write(Convert.ToUInt16(rect.Width));
 					bw.Write(Convert.ToUInt16(rect.Height));
 					bw.Write(Data.ToBytes(WasMaximized(f)));
-				}, Sett.FormsFile(f), encryption: IO.EncryptionType.None);
+				}, Sett.FormsFile(f), encr: IO.EncryptionType.None);
 			}
 			e.Cancel = false;
 		}

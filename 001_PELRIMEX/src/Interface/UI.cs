@@ -1,4 +1,3 @@
-using PELRIMEX.Com;
 using PELRIMEX.IO;
 using PELRIMEX.Translate;
 using System;

@@ -1,0 +1,16 @@
+using System;
+
+namespace PELRIMEX
+{
+	public static class ExeVersion
+	{
+		/// <summary>
+		/// A version such as 1.2.3.4. Missing parts count as 0, so 1.2 equals 1.2.0.0.
+		/// </summary>
+		public static Version From(string version)
+		{
+			var v = new Version(version);
+			return new Version(v.Major, v.Minor, Math.Max(v.Build, 0), Math.Max(v.Revision, 0));
+		}
+	}
+}
