@@ -67,17 +67,13 @@ namespace PELRIMEX
 
 		#region ENCRYPTION
 		/// <summary>
-		/// The key used when none is given.
-		/// </summary>
-		private static readonly byte[] DefaultKey = Str.ToBytes(nameof(PELRIMEX));
-
-		/// <summary>
 		/// XORs data with a key stream made of keyed BLAKE2b blocks of a counter, so the same call
-		/// both encrypts and decrypts.
+		/// both encrypts and decrypts. Without a key the program's AppID is the key, the one that
+		/// Sett.WriteLicense gives and Sett.ReadLicense leaves out.
 		/// </summary>
 		private static byte[] Xor(byte[] data, byte[] key)
 		{
-			key ??= DefaultKey;
+			key ??= Str.ToBytes(Sett.AppID);
 			var r = new byte[data.Length];
 			byte[] block = null;
 			for (int i = 0; i < data.Length; i++)

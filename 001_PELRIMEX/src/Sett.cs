@@ -1022,7 +1022,7 @@ namespace PELRIMEX
 
             #region AppPath
             string
-               path = new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase)).LocalPath;
+               path = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             IsStoreApp =
                path.Contains(DS + "WindowsApps" + DS) &&
                !Files.Create(AddDS(path) + IsModule.ToString() + ".dat", true);
