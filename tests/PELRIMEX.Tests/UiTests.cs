@@ -89,6 +89,25 @@ namespace PELRIMEX.Tests
         }
 
         [Fact]
+        public void SettingsDialogAppliesTheChosenTheme()
+        {
+            Start.Once();
+            try
+            {
+                BtnColors.ForeColor = Color.Red;
+                Assert.True(UI.SaveTheme("Chosen", true));
+                UI.LoadTheme(Str.Empty);
+                using var f = new FormUI();
+                ((ComboBox)f.Controls.Find("cbTheme", true)[0]).SelectedItem = "Chosen";
+                f.Show();
+                Click(f, "btnOK");
+                Assert.Equal("Chosen", Sett.Theme);
+                Assert.Equal(Color.Red.ToArgb(), BtnColors.ForeColor.ToArgb());
+            }
+            finally { UI.Update(Sett.Font, Sett.Lang, Str.Empty, true); }
+        }
+
+        [Fact]
         public void FormBoundsAreKeptBetweenRuns()
         {
             Start.Once();
