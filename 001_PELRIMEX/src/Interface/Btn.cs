@@ -11,7 +11,7 @@ namespace PELRIMEX.Interface
     /// </summary>
     internal class ButtonList
     {
-        internal readonly List<Button> Buttons = new List<Button>();
+        private readonly List<Button> Buttons = new List<Button>();
         private readonly List<string> Texts = new List<string>();
         /// <summary>
         /// The buttons of the last Add, which AddWork wires.
