@@ -1,5 +1,7 @@
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
+using PELRIMEX.IO;
 using Xunit;
 
 namespace PELRIMEX.Tests
@@ -19,6 +21,26 @@ namespace PELRIMEX.Tests
         }
 
         [Fact]
+        public void SetExtractsResourcesOnlyForANewVersion()
+        {
+            Start.Once();
+            var version = Sett.File("Version.txt", true);
+            File.Delete(version);
+            Try.WriteCondition = true;
+            var extracted = 0;
+            try
+            {
+                Sett.Set(null, true, () => extracted++);
+                Assert.Equal(1, extracted);
+                Assert.True(Sett.ShowAppChanges);
+                Assert.Equal(Application.ProductVersion, File.ReadAllText(version));
+                Sett.Set(null, true, () => extracted++);
+                Assert.Equal(1, extracted);
+            }
+            finally { Sett.ShowAppChanges = false; }
+        }
+
+        [Fact]
         public void LicenceIsRefusedWithoutKeyAndWithAKeyThatIsNoLicence()
         {
             Start.Once();
@@ -32,7 +54,11 @@ namespace PELRIMEX.Tests
                 Assert.False(ReadLicenceAgain());
                 Assert.NotEmpty(Sett.LicenseUpdateError);
             }
-            finally { File.Delete(key); }
+            finally
+            {
+                File.Delete(key);
+                Sett.LicenseUpdateError = Str.Empty;
+            }
         }
 
         /// <summary>
