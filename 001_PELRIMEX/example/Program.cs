@@ -26,7 +26,7 @@ namespace PELRIMEX.Example
 
         FormExample()
         {
-            Forms.Set(this, InitializeComponent);
+            Forms.Set(this, InitializeComponent, checkForUpdates: true);
             CBtn.Add(Weather);
             CBtn.AddWork(() => Pick(0), () => Pick(1), () => Pick(2));
             CBtn.Set(Weather[0], true);

@@ -27,6 +27,6 @@ namespace PELRIMEX
 		/// Opens url in the browser; null opens the program's own page on the update server.
 		/// </summary>
 		public static bool Page(string url, bool silent = false)
-			=> Exe(url ?? "https://update-server.example/" + Sett.Product.Replace(Str.SP, Str.US) + "/", null, silent);
+			=> Exe(url ?? Sett.UpdateServer + Sett.Product.Replace(Str.SP, Str.US) + "/", null, silent);
 	}
 }

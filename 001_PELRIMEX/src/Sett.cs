@@ -32,6 +32,8 @@ namespace PELRIMEX
          SettDirWasMissing = true,
          MultiUserMode = false,
          PerUserData = false;
+      public static string
+         UpdateServer = "https://update-server.example/";
       public static List<string>
          RemoveFromNewUsers = new List<string>();
       internal static Threads.AppLock
@@ -1032,6 +1034,9 @@ namespace PELRIMEX
             MultiUserMode = !IsStoreApp && Licensed && Files.Is(AppPath + "MultiUserMode.txt");
             PerUserData = !IsStoreApp && Files.Is(AppPath + "PerUserSettings.txt");
 
+            if (Files.ReadLine(AppPath + "UpdateServer.txt", out string updateServer, true))
+               UpdateServer = updateServer;
+
             LockStartPath = new Threads.AppLock(appLockID + US + HexFromBytes(Hash.B2.Get(ToBytes(AppPath), 8), false), false, false);
 
             if (CanRun && !IsModule)
@@ -1539,7 +1544,7 @@ namespace PELRIMEX
 
             string
                upURL =
-               "https://update-server.example/update/" +
+               UpdateServer + "update/" +
                Product.Replace(SP, US) + "/";
 
             List<string>
