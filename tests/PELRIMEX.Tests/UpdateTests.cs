@@ -26,6 +26,7 @@ namespace PELRIMEX.Tests
             try
             {
                 Sett.UpdateServer = server.StandardOutput.ReadLine().Split(' ').Last();
+                Directory.CreateDirectory(Sett.SettPath);
                 File.WriteAllText(Sett.File("CheckForUpdates.txt"), Str.Empty);
                 using var f = new Form();
                 Forms.Set(f, () => { }, checkForUpdates: true);
