@@ -46,7 +46,7 @@ namespace PELRIMEX
                 {
                     // The service is looked up again on every pass so each read uses a new
                     // controller; if it disappears mid-wait the result is false.
-                    var service = GetService(serviceName); if (service == null) return false;
+                    using var service = GetService(serviceName); if (service == null) return false;
 
                     Threads.Th.Wait(100);
 
@@ -70,7 +70,7 @@ namespace PELRIMEX
         {
             try
             {
-                var service = GetService(serviceName); if (service == null) return;
+                using var service = GetService(serviceName); if (service == null) return;
 
                 service.Start();
                 // Waits at most 5 seconds; a timeout throws and is reported like any other error
@@ -84,7 +84,7 @@ namespace PELRIMEX
         {
             try
             {
-                var service = GetService(serviceName); if (service == null) return;
+                using var service = GetService(serviceName); if (service == null) return;
 
                 service.Stop();
                 // Same 5 second limit as Start; a service that is missing is skipped quietly, with

@@ -993,11 +993,7 @@ namespace PELRIMEX
 
             AppDomain.CurrentDomain.UnhandledException +=
                CurrentDomain_UnhandledException;
-            Application.ThreadException +=
-               (object sender, ThreadExceptionEventArgs e) =>
-               {
-                  ReportCrash(e.Exception);
-               };
+            Application.ThreadException += Application_ThreadException;
             Application.ThreadExit += Application_Exit;
             Application.ApplicationExit += Application_Exit;
             #endregion Event handlers
@@ -1309,11 +1305,7 @@ namespace PELRIMEX
 
          AppDomain.CurrentDomain.UnhandledException -=
             CurrentDomain_UnhandledException;
-         Application.ThreadException -=
-            (object sender, ThreadExceptionEventArgs e) =>
-            {
-               ReportCrash(e.Exception);
-            };
+         Application.ThreadException -= Application_ThreadException;
          Application.ThreadExit -= Application_Exit;
          Application.ApplicationExit -= Application_Exit;
          #endregion Event handlers
@@ -1379,6 +1371,12 @@ namespace PELRIMEX
          Application_Exit(object sender, EventArgs e)
       {
          RemoveEvents();
+      }
+
+      private static void
+         Application_ThreadException(object sender, ThreadExceptionEventArgs e)
+      {
+         ReportCrash(e.Exception);
       }
 
       private static void

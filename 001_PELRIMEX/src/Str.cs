@@ -972,14 +972,9 @@ namespace PELRIMEX
                         sb.Append(toJoin[i]);
                     }
 
-                    // The extras are appended only when both are non-empty. If either one is
-                    // empty, neither is appended.
-                    if (firstExtra != Empty &&
-                        secondExtra != Empty)
-                    {
-                        sb.Append(firstExtra);
-                        sb.Append(secondExtra);
-                    }
+                    // Each extra that is not empty is appended.
+                    if (firstExtra != Empty) sb.Append(firstExtra);
+                    if (secondExtra != Empty) sb.Append(secondExtra);
 
                     return sb.ToString();
                 
@@ -1643,13 +1638,13 @@ namespace PELRIMEX
             if (e.Graphics.MeasureString(text, font).Width > (float)size)
             {
                 // Each pass removes two characters and measures again until the text fits within
-                // size.
-                while (e.Graphics.MeasureString(text, font).Width > (float)size)
-                text = text.Substring(0, text.Length - 2);
+                // size or none is left.
+                while (text.Length > 0 && e.Graphics.MeasureString(text, font).Width > (float)size)
+                text = text.Substring(0, Math.Max(0, text.Length - 2));
 
                 // Two more characters are dropped before "..." is appended, to make room for the
                 // dots.
-                return text.Substring(0, text.Length - 2) + "...";
+                return text.Substring(0, Math.Max(0, text.Length - 2)) + "...";
             }
             else return text;
         }

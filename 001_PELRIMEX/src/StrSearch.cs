@@ -81,8 +81,9 @@ namespace PELRIMEX
         /// <returns>Returns true if the string contains what is being searched for, else false</returns>
         public bool Find(string[] where)
         {
-            // index restarts at 0 on every call, so each call searches from the first word.
-            int index = 0;
+            // index restarts at 0 on every call, so each call searches from the first word. start
+            // is where the search for the current run's first word began.
+            int index = 0, start = 0;
             int len = where.Length;
 
             //===============================================================================
@@ -113,8 +114,8 @@ namespace PELRIMEX
                         return SetIndex();
 
                     // Once a word has matched in sequence mode, the next word must be at the very
-                    // next position; a gap fails the search.
-                    if (index > 0 && MatchSequence == true)
+                    // next position; a gap fails this run.
+                    if (index > start && MatchSequence == true)
                         break;
                     ++i;
                 }
@@ -137,11 +138,16 @@ namespace PELRIMEX
                 return false;
             
 
-            // Every search word must be found; one miss returns false.
+            // Every search word must be found; one miss returns false. In sequence mode a broken
+            // run starts again one word after where it began.
             for (int i = 0; i < ToFindLen; i++)
             {
                 if (!Found(ToFind[i]))
-                    return false;
+                {
+                    if (i == 0 || !MatchSequence) return false;
+                    start = index -= i - 1;
+                    i = -1;
+                }
             }
 
             return true;
@@ -182,7 +188,7 @@ namespace PELRIMEX
             string[] toFind = find.Split(GetSep(sep), RemEmpty);
             string[] where = text.Split(GetSep(sep), RemEmpty);
             
-            int index = 0;
+            int index = 0, start = 0;
             int len = where.Length;
 
             //===============================================================================
@@ -212,7 +218,7 @@ namespace PELRIMEX
 
                     // Non-short-circuit & is used, but both sides are plain bools so the result is
                     // the same as &&.
-                    if (index > 0 & matchSequence)
+                    if (index > start & matchSequence)
                         break;
                     ++i;
                 }
@@ -233,11 +239,16 @@ namespace PELRIMEX
             if (len < len1 & matchSequence)
                 return false;
             
-            // An empty find string means no words, so this returns true for any text.
+            // An empty find string means no words, so this returns true for any text. A broken
+            // run in sequence mode starts again one word after where it began.
             for (int i = 0; i < len1; i++)
             {
                 if (!Found(toFind[i]))
-                    return false;
+                {
+                    if (i == 0 || !matchSequence) return false;
+                    start = index -= i - 1;
+                    i = -1;
+                }
             }
             
             return true;

@@ -116,14 +116,14 @@ namespace PELRIMEX
 		}
 
 		/// <summary>
-		/// Example: Wednesday (3) with Monday (1) first goes back 2 days to Monday. A first day
-		/// later in the week than now gives a future date.
+		/// Example: Wednesday (3) with Monday (1) first goes back 2 days to Monday, and Sunday (0)
+		/// goes back 6 days.
 		/// </summary>
 		public static DateTime GetWeekStart( DateTime now )
 		{
-			return now.Date.AddDays( ( (int)now.Date.DayOfWeek -
+			return now.Date.AddDays( ( ( 7 + (int)now.Date.DayOfWeek -
 			                           (int)System.Globalization.CultureInfo.CurrentCulture.
-									                                    DateTimeFormat.FirstDayOfWeek ) * -1 );
+									                                    DateTimeFormat.FirstDayOfWeek ) % 7 ) * -1 );
 		}
 
 

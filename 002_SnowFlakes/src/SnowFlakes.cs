@@ -295,7 +295,7 @@ namespace SnowFlakes
 			{
 				for (int i = 0, c = App.DropRate; i < c; ++i)
 				{
-					var flake = new Flake(FlakeIm[App.Rand.Next(0, FlakeImCount - 1)]);
+					var flake = new Flake(FlakeIm[App.Rand.Next(0, FlakeImCount)]);
 					// New flakes begin at sy = -15, just above the top edge. Every story's band
 					// runs from there to the window height.
 					int sy = -15, k, kf;

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Threading;
+using PELRIMEX.Interface;
 using PELRIMEX.IO;
 using Xunit;
 
@@ -21,6 +23,21 @@ namespace PELRIMEX.Tests
             Assert.False(IPC.Is(e, "Stop"));
             Assert.True(IPC.Is(e, "Start"));
             Assert.False(IPC.Is(e, "Start"));
+        }
+
+        static void ReleaseSoon(string name) => new Thread(() => { Thread.Sleep(50); Ev.Release(name); }).Start();
+
+        [Fact]
+        public void TimedFlagChecksSeeARelease()
+        {
+            Assert.False(Ev.Get("Wait"));
+            ReleaseSoon("Wait");
+            Assert.False(Ev.Is("Wait", 500));
+            Assert.False(Ev.Get("Wait"));
+            ReleaseSoon("Wait");
+            Assert.False(Ev.Get("Wait", 500));
+            Assert.True(Ev.Is("Wait"));
+            Ev.Release("Wait");
         }
     }
 }

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using PELRIMEX.Hash;
 using PELRIMEX.IO;
 using PELRIMEX.Translate;
@@ -76,6 +80,40 @@ namespace PELRIMEX.Tests
         {
             Assert.Equal("2024-03-05_14-07_09", Time.ToStr(new DateTime(2024, 3, 5, 14, 7, 9), true));
             Assert.Equal("2024.03.05-14:07", Time.ToStr(new DateTime(2024, 3, 5, 14, 7, 9)));
+        }
+
+        [Fact]
+        public void WeekStartsOnOrBeforeTheDay()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(new DateTime(2026, 12, 7), Time.GetWeekStart(new DateTime(2026, 12, 13, 15, 0, 0)));
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void JoinAppendsAnExtraThatIsNotEmpty()
+        {
+            Assert.Equal("abc", Str.Join(new[] { "a", "b" }, "c", Str.Empty, 2));
+        }
+
+        [Fact]
+        public void TextCutToAWidthTooSmallForAnyCharacterIsTheDots()
+        {
+            using var bmp = new Bitmap(10, 10);
+            using var g = Graphics.FromImage(bmp);
+            Assert.Equal("...", Str.SetTextWidth("abc", SystemFonts.DefaultFont, 0, new PaintEventArgs(g, Rectangle.Empty)));
+        }
+
+        [Fact]
+        public void SequenceIsFoundAfterAnEarlierBrokenRun()
+        {
+            Assert.True(StrSearch.Find("a b", "a x a b"));
+            Assert.True(new StrSearch("a b", true, true, true, StringComparison.Ordinal).Find("a x a b"));
+            Assert.False(StrSearch.Find("a b", "a x b"));
         }
 
         [Fact]

@@ -174,5 +174,24 @@ namespace PELRIMEX.Tests
             }
             finally { UI.LoadTheme(Str.Empty); }
         }
+
+        [Fact]
+        public void MouseOverComparesTheControlOnTheScreen()
+        {
+            using var f = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(200, 200) };
+            var b = new Button { Location = new Point(10, 10) };
+            f.Controls.Add(b);
+            f.Show();
+            Cursor.Position = b.PointToScreen(new Point(5, 5));
+            Assert.True(UI.IsMouseOver(b));
+            Cursor.Position = new Point(15, 15);
+            Assert.False(UI.IsMouseOver(b));
+        }
+
+        [Fact]
+        public void ClipboardErrorReachesTheCaller()
+        {
+            Assert.Throws<ArgumentNullException>(() => UI.SetClipboardText(null));
+        }
     }
 }

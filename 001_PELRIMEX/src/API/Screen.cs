@@ -29,7 +29,7 @@ namespace PELRIMEX.API
         [DllImport("user32.dll", EntryPoint = "MonitorFromWindow")]
         static extern System.IntPtr MonitorFromWindow(System.IntPtr hwnd, uint dwFlags);
 
-        [DllImport("user32.dll", EntryPoint = "GetMonitorInfo")]
+        [DllImport("user32.dll", EntryPoint = "GetMonitorInfo", SetLastError = true)]
         private static extern bool GetMonitorInfo(IntPtr hMonitor, ref MonitorInfo lpmi);
         [DllImport("User32.dll", EntryPoint = "GetMonitorInfo", CharSet = CharSet.Auto)]
         static extern bool GetMonitorInfo(HandleRef hMonitor,
@@ -83,8 +83,9 @@ namespace PELRIMEX.API
         public static void TurnMonitorOff()
         {
             // SendMessage needs a real window; reading Handle forces the new Form to create one.
-            // This call blocks until the message is handled.
-            Screen.SendMessage(new Form().Handle, 274u, SC_MONITORPOWER, new IntPtr(2));
+            // This call blocks until the message is handled, and the form is disposed after.
+            using (Form f = new Form())
+                Screen.SendMessage(f.Handle, 274u, SC_MONITORPOWER, new IntPtr(2));
         }
 
 
@@ -212,12 +213,13 @@ namespace PELRIMEX.API
 
         public static float GetScreenScalingFactor()
         {
-            Graphics g = Graphics.FromHwnd(IntPtr.Zero);
+            using Graphics g = Graphics.FromHwnd(IntPtr.Zero);
             IntPtr desktop = g.GetHdc();
             int LogicalScreenHeight = GetDeviceCaps(desktop,
                 (int)Screen.DeviceCap.VERTRES);
             int PhysicalScreenHeight = GetDeviceCaps(desktop,
                 (int)Screen.DeviceCap.DESKTOPVERTRES);
+            g.ReleaseHdc(desktop);
 
             // This is physical lines divided by logical lines; for example 1080 / 720 gives 1.5.
             // If the logical height is 0, the float division returns Infinity or NaN rather than

@@ -292,8 +292,8 @@ namespace PELRIMEX.IO
 									}
 									else
 										System.IO.File.Move(F[i].File.Path, where);
-									// Unlike the other modes, FreedSpace and DirFileCount are not
-									// updated here.
+									// As in the other move modes, FreedSpace is not updated here.
+									F[i].File.DirFileCount--;
 									FilesProcessed++;
 								}
 								catch (Exception e)

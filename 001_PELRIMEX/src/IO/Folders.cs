@@ -213,9 +213,8 @@ namespace PELRIMEX.IO
         }
 
         /// <summary>
-        /// Recursive delete. On an access error it clears attributes on the folder and its
-        /// top-level files only, then retries a non-recursive delete. That retry needs the folder
-        /// to have no subfolders and no remaining files. Exceptions from the retry propagate to the
+        /// Recursive delete. On an access error it clears attributes on the folder and every file
+        /// below it, then retries the recursive delete. Exceptions from the retry propagate to the
         /// caller.
         /// </summary>
         public static void ForceDelete(string folder)
@@ -227,33 +226,35 @@ namespace PELRIMEX.IO
             catch (UnauthorizedAccessException)
             {
                 File.SetAttributes(folder, FileAttributes.Normal);
-                foreach (string f in Directory.GetFiles(folder))
+                foreach (string f in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
                 {
                     File.SetAttributes(f, FileAttributes.Normal);
                 }
-                Directory.Delete(folder);
+                Directory.Delete(folder, true);
             }
         }
 
         /// <summary>
-        /// Same steps as the void overload, but any other exception is caught and reported as
-        /// false. Exceptions thrown inside the UnauthorizedAccessException handler are not caught
-        /// by the later catch and reach the caller.
+        /// Same steps as the void overload, but any exception, the retry's included, is reported
+        /// as false.
         /// </summary>
         public static bool ForceDelete(string folder, bool silent = false)
         {
             try
             {
-                Directory.Delete(folder, true);
-            }
-            catch (UnauthorizedAccessException)
-            {
-                File.SetAttributes(folder, FileAttributes.Normal);
-                foreach (string f in Directory.GetFiles(folder))
+                try
                 {
-                    File.SetAttributes(f, FileAttributes.Normal);
+                    Directory.Delete(folder, true);
                 }
-                Directory.Delete(folder);
+                catch (UnauthorizedAccessException)
+                {
+                    File.SetAttributes(folder, FileAttributes.Normal);
+                    foreach (string f in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+                    {
+                        File.SetAttributes(f, FileAttributes.Normal);
+                    }
+                    Directory.Delete(folder, true);
+                }
             }
             catch (Exception ex)
             {

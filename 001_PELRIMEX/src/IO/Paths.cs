@@ -68,7 +68,9 @@ namespace PELRIMEX.IO
         public static bool GetName(String path, out String name)
         {
             int fnameIndex;
-            if (GotDSC(path, out fnameIndex) && path.Length > fnameIndex) { name = path.Substring(fnameIndex); return true; }
+            // A path with no separator is a name already, as in the string overload.
+            if (!GotDSC(path, out fnameIndex)) { name = path; return true; }
+            if (path.Length > fnameIndex) { name = path.Substring(fnameIndex); return true; }
             name = Str.Empty;
             return false;
         }

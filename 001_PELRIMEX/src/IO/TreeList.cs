@@ -97,6 +97,9 @@ namespace PELRIMEX.IO
                 else
                 {
                     currentLayer = (currentNode = (currentFolder as NFolder)).Children;
+                    // A path whose every level exists already gets the file count on its last one.
+                    if (index == total - 1)
+                        currentNode.FileCount = fileCount;
                 }
             }
         }

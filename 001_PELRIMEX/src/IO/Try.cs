@@ -107,16 +107,20 @@ namespace PELRIMEX.IO
 			catch (Exception e) { Say(silent, e, true, null); }
 		}
 		/// <summary>
-		/// Closes the streams but leaves both lists filled, so a later Write with lockFile on the
-		/// same path reuses a disposed writer.
+		/// Closes the streams and empties both lists, so a later Write with lockFile on the same
+		/// path opens a new writer.
 		/// </summary>
 		public static void DisposeLockedFiles(bool silent = false)
 		{
 			try
 			{
 				lock (L)
+				{
 					foreach (var bw in LockedWriters)
 						bw.BaseStream.Dispose();
+					LockedFiles.Clear();
+					LockedWriters.Clear();
+				}
 			}
 			catch (Exception e) { Say(silent, e, true, null); }
 		}
@@ -965,25 +969,21 @@ namespace PELRIMEX.IO
 						IPC.SkipFile(file);
 
 					if (lockFile)
+					lock (L)
 					{
+						// The lock is held from lookup to the end of the write, so two threads
+						// locking the same new path at once open one writer, and no delete can
+						// come between.
 						BinaryWriter w;
-						int i;
-						// The lock is released between lookup and insert, so two threads locking
-						// the same new path at once could each open a writer.
-						lock (L)
-							i = LockedFiles.IndexOf(file);
+						int i = LockedFiles.IndexOf(file);
 						if (i < 0)
 						{
 							w = Files.BW(file, false);
-							lock (L)
-							{
-								LockedFiles.Add(file);
-								LockedWriters.Add(w);
-							}
+							LockedFiles.Add(file);
+							LockedWriters.Add(w);
 						}
 						else
-							lock (L)
-								w = LockedWriters[i];
+							w = LockedWriters[i];
 						// Reuses the open stream: writes from the start, then SetLength drops any
 						// leftover tail from a longer earlier write.
 						w.BaseStream.Position = 0;

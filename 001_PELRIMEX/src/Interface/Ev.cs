@@ -36,10 +36,9 @@ namespace PELRIMEX.Interface
             {
                 if (EVs.Contains(name))
                 {
-                    // The wait runs while the lock is held, so Release cannot remove the flag
-                    // during it and the second check finds it still set; other callers block for
-                    // up to ms.
-                    Threads.Th.Wait(ms);
+                    // The lock is let go during the wait, so Release can remove the flag
+                    // meanwhile and other callers are not blocked.
+                    System.Threading.Monitor.Wait(EVs, ms);
                     if (EVs.Contains(name)) return true;
                 }
                 EVs.AddLast(name);
@@ -62,9 +61,8 @@ namespace PELRIMEX.Interface
             {
                 if (EVs.Contains(name))
                 {
-                    // The lock is held during the wait, so the flag cannot be released meanwhile
-                    // and the result is true whenever it was set.
-                    Threads.Th.Wait(ms);
+                    // The lock is let go during the wait, so the flag can be released meanwhile.
+                    System.Threading.Monitor.Wait(EVs, ms);
                     return EVs.Contains(name);
                 }
                 return false;

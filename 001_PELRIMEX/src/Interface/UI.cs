@@ -44,7 +44,8 @@ namespace PELRIMEX.Interface
 
                 // DPI divided by 96 gives the scaling factor; for example 144 DPI gives 1.5 and 96
                 // DPI gives 1.0.
-                return _PrimaryScreenScalingFactor = EmptyForm.CreateGraphics().DpiX / 96f;
+                using (Graphics g = EmptyForm.CreateGraphics())
+                    return _PrimaryScreenScalingFactor = g.DpiX / 96f;
             }
             internal set
             {
@@ -570,9 +571,8 @@ namespace PELRIMEX.Interface
         public static bool IsMouseOver(Control c)
         {
             // A zero-sized rectangle at the cursor works as a point test. Bounds are relative to
-            // the parent, but MousePosition is in screen coordinates, so this matches only where
-            // the two agree.
-            return c.Bounds.IntersectsWith(new Rectangle(Control.MousePosition, new Size(0, 0)));
+            // the parent, so they are put in screen coordinates, as MousePosition is.
+            return (c.Parent?.RectangleToScreen(c.Bounds) ?? c.Bounds).IntersectsWith(new Rectangle(Control.MousePosition, new Size(0, 0)));
         }
 
         public static bool GetClipboardText(out string text, int maxLen)
@@ -609,11 +609,13 @@ namespace PELRIMEX.Interface
         public static void SetClipboardText(string text)
         {
             // The clipboard needs an STA thread, so the text is set on a dedicated STA thread.
-            // Join makes the call finish before returning.
-            Thread staThread = new Thread(() => Clipboard.SetText(text));
+            // Join makes the call finish before returning, and its error is thrown to the caller.
+            Exception error = null;
+            Thread staThread = new Thread(() => { try { Clipboard.SetText(text); } catch (Exception e) { error = e; } });
             staThread.SetApartmentState(ApartmentState.STA);
             staThread.Start();
             staThread.Join();
+            if (error != null) throw error;
         }
 
         /// <summary>

@@ -116,9 +116,9 @@ namespace PELRIMEX.Threads
 		/// </summary>
 		public void Dispose()
 		{
-			// Closing releases the handle, after which Open reads true whatever the constructor
-			// found.
-			_Mutex.Close();
+			// Closing releases the handle, if the constructor made one, after which Open reads
+			// true whatever the constructor found.
+			_Mutex?.Close();
 			_Open = true;
 		}
 	}

@@ -74,8 +74,8 @@ namespace PELRIMEX.Threads
 		}
 		private void _Timer_Tick(object? sender, EventArgs? e)
 		{
-			// Work counts as done as soon as either thread has ended, not when both have.
-			if (_ThreadOne != null && !_ThreadOne.IsAlive || _ThreadTwo != null && !_ThreadTwo.IsAlive)
+			// Work counts as done once both threads have ended.
+			if (_ThreadOne != null && !_ThreadOne.IsAlive && _ThreadTwo != null && !_ThreadTwo.IsAlive)
 			{
 				_Timer.Enabled = false;
 				Working = false;

@@ -45,13 +45,14 @@ namespace PELRIMEX.Translate
 			if( File.Exists( SourceFile ) && File.Exists( TranslationFile ) )   //Source must already exist!
 			{
 				Texts   = new List<Text>();
+				TextsCount = 0;
 
 			using( BinaryReader br = BR( SourceFile, out int x, 0u, silent ) )
 			{   if( FileIsEmpty( x ) )                            //Skip, because there isn't any text yet
 					return false;
 
-				// Only format 0 is parsed. Any other value skips the body, yet Translate still
-				// becomes true.
+				// Only format 0 is parsed. Any other value skips the body and leaves no texts, yet
+				// Translate still becomes true.
 				if( x == 0 )    //Zero bucause we have to support backwards compatibility!
 				{
 				    long	basePos     = br.BaseStream.Length;
