@@ -235,26 +235,13 @@ namespace PELRIMEX.IO
         }
 
         /// <summary>
-        /// Same steps as the void overload, but any exception, the retry's included, is reported
-        /// as false.
+        /// Runs the void overload, and reports any exception, the retry's included, as false.
         /// </summary>
         public static bool ForceDelete(string folder, bool silent = false)
         {
             try
             {
-                try
-                {
-                    Directory.Delete(folder, true);
-                }
-                catch (UnauthorizedAccessException)
-                {
-                    File.SetAttributes(folder, FileAttributes.Normal);
-                    foreach (string f in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
-                    {
-                        File.SetAttributes(f, FileAttributes.Normal);
-                    }
-                    Directory.Delete(folder, true);
-                }
+                ForceDelete(folder);
             }
             catch (Exception ex)
             {
