@@ -22,8 +22,8 @@ namespace PELRIMEX.Interface
 		}
 		internal static void UpdateColors()
 		{
-			foreach(object o in Application.OpenForms)
-				UpdateColors((Form)o);
+			foreach(Form f in Application.OpenForms)
+				UpdateColors(f);
 		}
 		#endregion
 		#region Events
@@ -360,9 +360,9 @@ namespace PELRIMEX.Interface
 		}
 		public static bool IsOpen(Type t)
 		{
-			foreach(object o in Application.OpenForms)
+			foreach(Form f in Application.OpenForms)
 			{
-				if(((Form)o).GetType() == t)
+				if(f.GetType() == t)
 					return true;
 			}
 			return false;

@@ -423,8 +423,8 @@ namespace PELRIMEX.Interface
         }
         internal static void UpdateFormsLocation()
         {
-            foreach (object frame in Application.OpenForms)
-                Forms.UpdateLocation((Form)frame);
+            foreach (Form frame in Application.OpenForms)
+                Forms.UpdateLocation(frame);
         }
         internal static void TimerUpdateUI_Tick(object sender, EventArgs e)
         {
@@ -441,10 +441,10 @@ namespace PELRIMEX.Interface
             // exist yet.
             EmptyForm.Font = Sett.Font;
 
-            foreach (object frame in Application.OpenForms)
+            foreach (Form frame in Application.OpenForms)
             {
-                ((Form)frame).Font = GetDpiFont((Form)frame);
-                Grid.UpdateFonts((Form)frame);
+                frame.Font = GetDpiFont(frame);
+                Grid.UpdateFonts(frame);
             }
 
             MenuX.UpdateFonts();
