@@ -1635,11 +1635,11 @@ namespace PELRIMEX
             // Widths come from Graphics.MeasureString with the given font, so the result depends
             // on the graphics context of the paint event. Text that already fits is returned
             // unchanged.
-            if (e.Graphics.MeasureString(text, font).Width > (float)size)
+            if (e.Graphics.MeasureString(text, font).Width > size)
             {
                 // Each pass removes two characters and measures again until the text fits within
                 // size or none is left.
-                while (text.Length > 0 && e.Graphics.MeasureString(text, font).Width > (float)size)
+                while (text.Length > 0 && e.Graphics.MeasureString(text, font).Width > size)
                 text = text.Substring(0, Math.Max(0, text.Length - 2));
 
                 // Two more characters are dropped before "..." is appended, to make room for the

@@ -224,7 +224,7 @@ namespace PELRIMEX.API
             // This is physical lines divided by logical lines; for example 1080 / 720 gives 1.5.
             // If the logical height is 0, the float division returns Infinity or NaN rather than
             // throwing.
-            return (float)PhysicalScreenHeight / (float)LogicalScreenHeight;
+            return (float)PhysicalScreenHeight / LogicalScreenHeight;
         }
     }
 }
