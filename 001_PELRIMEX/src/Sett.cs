@@ -1354,9 +1354,8 @@ namespace PELRIMEX
       private static void
          SystemEvents_DisplaySettingsChanged(object sender, EventArgs e)
       {
-         int n = 0;
-         UI.ScreenCount = n;
-         UI.PrimaryScreenScalingFactor = n;
+         UI.ScreenCount = 0;
+         UI.PrimaryScreenScalingFactor = 0;
 
          // Many apps listen for this event when double DPI scaling is involved,
          // and we want to keep as many apps as possible from acting on it directly,

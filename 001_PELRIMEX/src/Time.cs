@@ -165,10 +165,8 @@ namespace PELRIMEX
 			return sb.ToString();
 		}
 
-		public static string ToStr( DateTime t, bool fileName = false )
+		public static string ToStr( DateTime dt, bool fileName = false )
 		{
-			DateTime dt = t;
-
 			var sb = new StringBuilder();
 
 			if( fileName )

@@ -166,9 +166,7 @@ namespace PELRIMEX.API
 
         public static int GetScreenCount()
         {
-            int screenCount = 0;
-            screenCount = GetScreens().Count;
-            return screenCount;
+            return GetScreens().Count;
         }
         [DllImport("user32.dll", EntryPoint = "GetDC")]
         private static extern IntPtr GetDC(IntPtr hwnd);

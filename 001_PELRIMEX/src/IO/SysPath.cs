@@ -20,8 +20,7 @@ namespace PELRIMEX.IO
         public SysPath()
         {
             StartWith = new List<string>();
-            char seps = Path.DirectorySeparatorChar;
-            DSCDOT = seps.ToString() + Dot;
+            DSCDOT = Path.DirectorySeparatorChar.ToString() + Dot;
             StartWith.Add("Windows");
             StartWith.Add("System");
             StartWith.Add("RECYCLE");
