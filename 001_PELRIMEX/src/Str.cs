@@ -1275,10 +1275,10 @@ namespace PELRIMEX
         {
             byte[] txt = Encoding.UTF8.GetBytes(text ?? Empty);
             int    txtLen = txt.Length;
-            // The limit 65,535 is ushort.MaxValue. When it is exceeded, len is forced to 0 rather
-            // than wrapped, and the full byte array is still returned, so callers must check
-            // sizeExceeded before trusting len.
-            sizeExceeded = txtLen > 65535;
+            // When the limit is exceeded, len is forced to 0 rather than wrapped, and the full
+            // byte array is still returned, so callers must check sizeExceeded before trusting
+            // len.
+            sizeExceeded = txtLen > ushort.MaxValue;
             len = (ushort)(sizeExceeded ? 0 : txtLen);
             return txt;
         }
@@ -1309,9 +1309,9 @@ namespace PELRIMEX
         {
             byte[] txt = Encoding.UTF8.GetBytes(text ?? Empty);
             int    txtLen = txt.Length;
-            // The limit 255 is byte.MaxValue. When it is exceeded, len is 0 while the returned
-            // array still holds every byte.
-            sizeExceeded = txtLen > 255;
+            // When the limit is exceeded, len is 0 while the returned array still holds every
+            // byte.
+            sizeExceeded = txtLen > byte.MaxValue;
             len = (byte)(sizeExceeded ? 0 : txtLen);
             return txt;
         }

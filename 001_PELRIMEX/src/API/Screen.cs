@@ -76,16 +76,15 @@ namespace PELRIMEX.API
 
         public static void TurnMonitorOff(IntPtr windowHandle)
         {
-            // 274 is WM_SYSCOMMAND and lParam 2 matches MonitorState.OFF. PostMessage returns
-            // without waiting for the window to handle it.
-            Screen.PostMessage(windowHandle, 274u, SC_MONITORPOWER, new IntPtr(2));
+            // PostMessage returns without waiting for the window to handle it.
+            Screen.PostMessage(windowHandle, WM_SYSCOMMAND, SC_MONITORPOWER, new IntPtr((int)MonitorState.OFF));
         }
         public static void TurnMonitorOff()
         {
             // SendMessage needs a real window; reading Handle forces the new Form to create one.
             // This call blocks until the message is handled, and the form is disposed after.
             using (Form f = new Form())
-                Screen.SendMessage(f.Handle, 274u, SC_MONITORPOWER, new IntPtr(2));
+                Screen.SendMessage(f.Handle, WM_SYSCOMMAND, SC_MONITORPOWER, new IntPtr((int)MonitorState.OFF));
         }
 
 

@@ -226,7 +226,7 @@ namespace PELRIMEX.IO
             catch (UnauthorizedAccessException)
             {
                 File.SetAttributes(folder, FileAttributes.Normal);
-                foreach (string f in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+                foreach (string f in Directory.GetFiles(folder, Str.Asterisk, SearchOption.AllDirectories))
                 {
                     File.SetAttributes(f, FileAttributes.Normal);
                 }
