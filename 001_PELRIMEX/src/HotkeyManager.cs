@@ -396,13 +396,13 @@ namespace PELRIMEX
                         BitArray modKeys = new BitArray(countHotkeys * 4);
                         // i advances only for set hotkeys, so the bits line up with the name
                         // entries written below.
-                        for (int ctrl = 0, i = 0; ctrl < Count; ctrl++)
-                            if (Hotkeys[ctrl].GotKeys)
+                        for (int h = 0, i = 0; h < Count; h++)
+                            if (Hotkeys[h].GotKeys)
                             {
-                                modKeys[i++] = Hotkeys[ctrl].Ctrl;
-                                modKeys[i++] = Hotkeys[ctrl].Shift;
-                                modKeys[i++] = Hotkeys[ctrl].Alt;
-                                modKeys[i++] = Hotkeys[ctrl].Win;
+                                modKeys[i++] = Hotkeys[h].Ctrl;
+                                modKeys[i++] = Hotkeys[h].Shift;
+                                modKeys[i++] = Hotkeys[h].Alt;
+                                modKeys[i++] = Hotkeys[h].Win;
                             }
                         bw.Write(Data.ToBytes(modKeys));
 
@@ -441,7 +441,7 @@ namespace PELRIMEX
                     int countBytes = ((countHotkeys * 4) + 7) / 8;
 
                     BitArray modKeys = new BitArray(br.ReadBytes(countBytes));
-                    for (int ctrl = 0, i = 0; ctrl < countHotkeys; ctrl++)
+                    for (int h = 0, i = 0; h < countHotkeys; h++)
                     {
                         // Entries are matched by name, so saved entries for names no longer passed
                         // to the constructor are skipped.

@@ -193,14 +193,14 @@ namespace PELRIMEX
          BinaryReader
             br;
          int
-            bytes;
+            version;
 
          br = BR(
-            File("UI.dat", true), out bytes, 0, silent, "UI");
+            File("UI.dat", true), out version, 0, silent, "UI");
 
          try
          {
-            if (bytes == 0)
+            if (version == 0)
             {
                Interface.UI.Update(
                   Interface.UI.TryGetFont(
@@ -208,7 +208,7 @@ namespace PELRIMEX
                   br.ReadString(), br.ReadString(), silent);
             }
 
-            return FileHasData(bytes);
+            return FileHasData(version);
          }
          finally
          {

@@ -11,7 +11,7 @@ namespace PELRIMEX.IO
     public sealed class SysPath
     {
         private readonly List<string> StartWith;
-        private readonly int StartWithCont;
+        private readonly int StartWithCount;
         private string P;
         private const char Dot = '.';
         private const string Dollar = "$";
@@ -37,7 +37,7 @@ namespace PELRIMEX.IO
             }
             catch { }
             // The count is taken after every add so the loops stop at the real list size.
-            StartWithCont = StartWith.Count;
+            StartWithCount = StartWith.Count;
         }
 
 
@@ -57,7 +57,7 @@ namespace PELRIMEX.IO
                 // "C:\Windows\Temp" gives P = "Windows\Temp", which matches the "Windows" prefix.
                 // A prefix match also catches "C:\WindowsApps" and "C:\Systems".
                 P = p.Substring(3);
-                for (int i = 0; i < StartWithCont; i++)
+                for (int i = 0; i < StartWithCount; i++)
                 {
                     if (P.StartsWith(StartWith[i], Str.Case))
                     {
@@ -97,7 +97,7 @@ namespace PELRIMEX.IO
                     return true;
                 }
                 P = p.Substring(3);
-                for (int i = 0; i < StartWithCont; i++)
+                for (int i = 0; i < StartWithCount; i++)
                 {
                     if (P.StartsWith(StartWith[i], Str.Case))
                     {
@@ -152,7 +152,7 @@ namespace PELRIMEX.IO
                 }
 
                 P = p.Substring(3);
-                for (int i = 0; i < StartWithCont; i++)
+                for (int i = 0; i < StartWithCount; i++)
                 {
                     if (P.StartsWith(StartWith[i], Str.Case))
                     {

@@ -113,9 +113,9 @@ namespace PELRIMEX.Interface
 		{
 			if(saveBounds == SaveBounds.None)
 				return;
-			using(var br = IO.Try.BR(Sett.FormsFile(f), out int exception))
+			using(var br = IO.Try.BR(Sett.FormsFile(f), out int version))
 			{
-				if(exception == 0)
+				if(version == 0)
 				{
 					var rect = new Rectangle(br.ReadInt32(), br.ReadInt32(), br.ReadUInt16(), br.ReadUInt16());
 					// Centring happens before the visibility check, so a centred rectangle is
@@ -139,7 +139,7 @@ namespace PELRIMEX.Interface
 							((FormTagObj)f.Tag).WasMaximized = true;
 					}
 				}
-				else if(FileMissing(exception))
+				else if(FileMissing(version))
 				{
 					if(saveBounds == SaveBounds.CenterParent && GotParent(out var parent))
 					{
