@@ -28,7 +28,7 @@ namespace SnowFlakes
         /// Combined width plus height of the virtual screen across all monitors, e.g. 3840 + 1080
         /// gives 4920 flakes at most.
         /// </summary>
-        internal static int MaxFlakes = (int)(WinForms.SystemInformation.VirtualScreen.Width + WinForms.SystemInformation.VirtualScreen.Height);
+        internal static int MaxFlakes = WinForms.SystemInformation.VirtualScreen.Width + WinForms.SystemInformation.VirtualScreen.Height;
         internal static double Gravity = 1;
         internal static double FlakeMass = 1;
         internal static double WindSpeed = 0.1;
