@@ -35,10 +35,10 @@ public class FormSet : Form
 			() => tbMass.Value = 10);
 
 		Interface.CBtn.Add(btnRand, btnCenter, btnLeft, btnRight);
-		Interface.CBtn.AddWork(() => SetWindCycle(WindType.Random),
-			() => SetWindCycle(WindType.Center),
-			() => SetWindCycle(WindType.Left),
-			() => SetWindCycle(WindType.Right));
+		Interface.CBtn.AddWork(() => SetWindType(WindType.Random),
+			() => SetWindType(WindType.Center),
+			() => SetWindType(WindType.Left),
+			() => SetWindType(WindType.Right));
 
 		tbFlakes.Minimum = 100;
 		tbFlakes.Maximum = App.MaxFlakes;
@@ -107,7 +107,7 @@ public class FormSet : Form
 	/// </summary>
 	private void FormSet_FormClosing(object sender, FormClosingEventArgs e) { e.Cancel = true; App.WriteSet(); e.Cancel = false; }
 
-	internal void SetWindCycle(WindType wind)
+	internal void SetWindType(WindType wind)
 		{ if (App.Wind != wind) {
 			// Restarting the running timer makes a manual direction pick count as the start of a
 			// new cycle period, so the automatic change does not fire right after the click. With

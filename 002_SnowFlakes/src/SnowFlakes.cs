@@ -404,7 +404,7 @@ namespace SnowFlakes
             var wind = (WindType)(w == (int)App.Wind ? 0 : w);
 			// When the settings form is open, the change goes through it so the form stays in
 			// step. Otherwise it is applied straight to App.
-			if (PELRIMEX.Interface.Forms.IsOpen(typeof(FormSet), out Forms.Form f)) ((FormSet)f).SetWindCycle(wind);
+			if (PELRIMEX.Interface.Forms.IsOpen(typeof(FormSet), out Forms.Form f)) ((FormSet)f).SetWindType(wind);
 			else App.SetWindType(wind);
 		}
         
